@@ -50,9 +50,7 @@ namespace KNmRcogaBD
             {
                 InicializaServer();
 
-                var response = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                return response != null ? response : DBNull.Value;
+                throw new COMException(timeout.GetType().FullName + Message);
             }
             catch (Exception x)
             {
@@ -285,14 +283,14 @@ namespace KNmRcogaBD
                 p_data_out = 0;
                 p_txtError = ex.Message;
 
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException timeout)
             {
                 p_data_out = 0;
                 p_txtError = timeout.Message;
 
-                return 0;
+                return 1;
             }
             catch (Exception x)
             {
@@ -493,13 +491,7 @@ namespace KNmRcogaBD
             {
                 InicializaServer();
 
-                object[] objData = (object[])pDataIN;
-                object[] tmpDataOUT;
-                int response = com.EjecutarSQL(objData, out tmpDataOUT, out pStError);
-
-                pDataOUT = tmpDataOUT;
-
-                return response;
+                throw new COMException(timeout.GetType().FullName + Message);
             }
             catch (Exception x)
             {

@@ -13,7 +13,7 @@ namespace KactusDiscovery
 
         public ServiceWrapper(string servidor, string servicio)
         {
-            var fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + servidor + "/" + servicio);
+            var fabrica = new ChannelFactory<T>(new NetTcpBinding(), "net.tcp://" + servidor + "/" + servicio);
             SerializadorConTiposConocidos.Aplicar(fabrica.Endpoint);
             Channel = fabrica.CreateChannel();
         }

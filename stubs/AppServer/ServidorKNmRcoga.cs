@@ -29,7 +29,7 @@ namespace AppServer
         public static ServiceHost Abrir(int puerto)
         {
             var host = new ServiceHost(typeof(ServidorKNmRcoga));
-            var endpoint = host.AddServiceEndpoint(typeof(IKNmRcogaWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/KNmRcogaWCF");
+            var endpoint = host.AddServiceEndpoint(typeof(IKNmRcogaWCF), new NetTcpBinding(), "net.tcp://localhost:" + puerto + "/KNmRcogaWCF");
             KactusDiscovery.SerializadorConTiposConocidos.Aplicar(endpoint);
             host.Open();
             return host;

@@ -39,7 +39,7 @@ namespace KNmRcogaBD.Tests
         }
 
         [Fact]
-        public void ProgramLogin_RechazaUsuarioVacioYAceptaUsuario()
+        public void ProgramLogin_RechazaUsuarioVacioOConexionPerdidaYAceptaUsuario()
         {
             var cliente = Conectar();
             object datos;
@@ -50,6 +50,9 @@ namespace KNmRcogaBD.Tests
 
             Assert.Equal(0, cliente.ProgramLogin(new object[] { "ana" }, out datos, out error));
             Assert.Equal(new object[] { "ana" }, (object[])datos);
+
+            Reiniciar();
+            Assert.Equal(1, cliente.ProgramLogin(new object[] { "ana" }, out datos, out error));
         }
 
         [Fact]
@@ -122,9 +125,14 @@ namespace KNmRcogaBD.Tests
             object owner = null;
             object parametros = DBNull.Value;
             object datos;
+            string error;
             int errores, registros;
 
+            //El WCF de Mono da TimeoutException en la primera llamada tras perder la conexion: las escrituras no se reenvian
             Reiniciar();
+            Assert.Throws<COMException>(() => cliente.AS_ApplyUpdates("CARGOS", new object[] { "Jefe" }, 0, out errores, ref owner));
+            Reiniciar();
+            Assert.Throws<COMException>(() => cliente.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
             Assert.Equal(DBNull.Value, cliente.AS_ApplyUpdates("CARGOS", new object[] { "Jefe" }, 0, out errores, ref owner));
 
             Reiniciar();
