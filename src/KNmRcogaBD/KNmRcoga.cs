@@ -414,9 +414,7 @@ namespace KNmRcogaBD
             try
             {
                 object[] objData = (object[])pDataIN;
-                int response = com.GenerarRMT(objData);
-                
-                return response;
+                return com.GenerarRMT(objData);
             }
             catch (FaultException f)
             {
@@ -564,7 +562,7 @@ namespace KNmRcogaBD
                     return;
                 }
 
-                ((System.ServiceModel.ICommunicationObject)(System.ServiceModel.IClientChannel)com).Close();
+                ((System.ServiceModel.IClientChannel)com).Close();
             }
 
         }
